@@ -693,6 +693,8 @@ namespace SelroLia
             if (_repActionsInput is not null) _repActionsInput.Text = j.ActionsTaken;
             if (_repLaborInput is not null) _repLaborInput.Text = j.LaborCost.ToString();
             if (_repPartCostInput is not null) _repPartCostInput.Text = j.PartsCost.ToString();
+            // The part combo holds a string and Part objects, so the item is matched by its text.
+            if (_repPartCombo is not null) _repPartCombo.SelectedItem = _repPartCombo.Items.Cast<object>().FirstOrDefault(i => i.ToString() == j.UsedParts);
             if (_repWarrantyCombo is not null) _repWarrantyCombo.SelectedItem = j.GuaranteeDuration;
             if (_repPaymentCombo is not null) _repPaymentCombo.SelectedItem = j.PaymentMethod;
             if (_repStatusCombo is not null) _repStatusCombo.SelectedItem = j.Status;
@@ -754,6 +756,8 @@ namespace SelroLia
             if (_repIssueInput is not null) _selectedJob.IssueDescription = _repIssueInput.Text.Trim();
             if (_repNotesInput is not null) _selectedJob.ServiceNotes = _repNotesInput.Text.Trim();
             if (_repActionsInput is not null) _selectedJob.ActionsTaken = _repActionsInput.Text.Trim();
+            // As with the customer combo, a cleared part combo keeps the stored part.
+            if (_repPartCombo?.SelectedItem is object part) _selectedJob.UsedParts = part.ToString()!;
             // TryParse uses the current culture, so the decimal separator depends on the system
             // locale.
             double.TryParse(_repLaborInput?.Text, out double labor);
@@ -776,7 +780,7 @@ namespace SelroLia
                 _db.Cash.Add(new CashTransaction { JobId = _selectedJob.Id, Type = "Gelir (Tahsilat)", Method = _selectedJob.PaymentMethod, Amount = _selectedJob.TotalCost, Notes = $"{_selectedJob.ServiceNo} Fiş No Tahsilatı" });
             }
 
-            SaveDatabase(); RefreshRepairsList(); UpdateDashboardMetrics();
+            SaveDatabase(); RefreshRepairsList(); RefreshCashView(); UpdateDashboardMetrics();
             MessageBox.Show("Servis/İş emri güncellendi.", "Başarılı");
         }
 
