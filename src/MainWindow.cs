@@ -44,8 +44,8 @@ namespace SelroLia
 
         /// <summary>
         /// Loads the whole database into memory. A missing file is seeded with sample data and
-        /// saved at once. A file that cannot be read or parsed leaves an empty schema in memory,
-        /// and the first later save writes that empty schema over the file.
+        /// saved at once. A file that cannot be read or parsed is reported and the program ends,
+        /// so no later save writes an empty schema over the file.
         /// </summary>
         private void LoadDatabase()
         {
@@ -61,7 +61,7 @@ namespace SelroLia
                 }
                 else SeedDatabase();
             }
-            catch { _db = new DatabaseSchema(); }
+            catch (Exception ex) { MessageBox.Show($"Veritabanı dosyası okunamadı, program kapatılıyor:\n{DbPath}\n\n{ex.Message}", "Hata"); Environment.Exit(1); }
         }
 
         /// <summary>
@@ -348,9 +348,9 @@ namespace SelroLia
             // be negative. The type strings must match the _cashTypeCombo items exactly.
             if (_dashKasaGelir is not null) _dashKasaGelir.Text = $"{(income - expense):N0} TL";
 
-            // CreatedDate is a string, so this orders the jobs as text rather than by date value.
-            // Only the first six jobs are shown.
-            if (_dashRecentGrid is not null) _dashRecentGrid.ItemsSource = _db.Jobs.OrderByDescending(j => j.CreatedDate).Take(6).ToList();
+            // CreatedDate is a string, so it is read back as a date to order the jobs. Only the
+            // first six jobs are shown.
+            if (_dashRecentGrid is not null) _dashRecentGrid.ItemsSource = _db.Jobs.OrderByDescending(j => ParseStoredDate(j.CreatedDate)).Take(6).ToList();
         }
 
         /// <summary>
@@ -648,9 +648,9 @@ namespace SelroLia
         /// </summary>
         private void RefreshRepairsList()
         {
-            // ServiceNo is ordered as text, which matches numeric order only while all numbers
-            // have the same number of digits.
-            if (_repairsGrid is not null) { _repairsGrid.ItemsSource = null; _repairsGrid.ItemsSource = _db.Jobs.OrderByDescending(j => j.ServiceNo).ToList(); }
+            // ServiceNo is ordered by length and then as text, so SRV-100000 stays above
+            // SRV-99999.
+            if (_repairsGrid is not null) { _repairsGrid.ItemsSource = null; _repairsGrid.ItemsSource = _db.Jobs.OrderByDescending(j => j.ServiceNo.Length).ThenByDescending(j => j.ServiceNo).ToList(); }
             // The first item is a plain string meaning labour only. The rest are Part objects with
             // stock above zero, shown through Part.ToString.
             if (_repPartCombo is not null) { _repPartCombo.Items.Clear(); _repPartCombo.Items.Add("Yok (Sadece İşçilik)"); foreach(var p in _db.Parts.Where(p => p.Qty > 0)) _repPartCombo.Items.Add(p); }
@@ -665,8 +665,8 @@ namespace SelroLia
         {
             if (_repairsGrid is null) return;
             string q = _repSearchBox?.Text.Trim().ToLowerInvariant() ?? "";
-            if (string.IsNullOrEmpty(q)) { _repairsGrid.ItemsSource = _db.Jobs.OrderByDescending(j => j.ServiceNo).ToList(); return; }
-            _repairsGrid.ItemsSource = _db.Jobs.Where(j => j.ServiceNo.ToLowerInvariant().Contains(q) || j.Brand.ToLowerInvariant().Contains(q) || j.Model.ToLowerInvariant().Contains(q) || j.CustomerName.ToLowerInvariant().Contains(q)).OrderByDescending(j => j.ServiceNo).ToList();
+            if (string.IsNullOrEmpty(q)) { _repairsGrid.ItemsSource = _db.Jobs.OrderByDescending(j => j.ServiceNo.Length).ThenByDescending(j => j.ServiceNo).ToList(); return; }
+            _repairsGrid.ItemsSource = _db.Jobs.Where(j => j.ServiceNo.ToLowerInvariant().Contains(q) || j.Brand.ToLowerInvariant().Contains(q) || j.Model.ToLowerInvariant().Contains(q) || j.CustomerName.ToLowerInvariant().Contains(q)).OrderByDescending(j => j.ServiceNo.Length).ThenByDescending(j => j.ServiceNo).ToList();
         }
 
         /// <summary>
@@ -712,15 +712,12 @@ namespace SelroLia
 
             // Generate Service No
             int max = 10000;
-            // The next number is one above the highest existing ServiceNo. With no jobs, or a
-            // highest value that cannot be parsed, the base of 10000 gives SRV-10001.
+            // The next number is one above the highest existing SRV- number. With no jobs, or none
+            // that can be parsed, the base of 10000 gives SRV-10001.
             if (_db.Jobs.Count > 0)
             {
-                // Max compares the strings as text. For example, between SRV-9999 and SRV-10000 it
-                // picks SRV-9999, so the numbers only grow correctly while they have the same
-                // number of digits.
-                string lastNo = _db.Jobs.Max(j => j.ServiceNo) ?? "";
-                if (lastNo.StartsWith("SRV-") && int.TryParse(lastNo.Substring(4), out int num)) max = num;
+                // The numbers are compared as numbers, so SRV-100000 counts above SRV-99999.
+                max = _db.Jobs.Max(j => j.ServiceNo.StartsWith("SRV-") && int.TryParse(j.ServiceNo.Substring(4), out int num) ? num : (int?)null) ?? max;
             }
             var j = new Job
             {
@@ -756,8 +753,14 @@ namespace SelroLia
             if (_repIssueInput is not null) _selectedJob.IssueDescription = _repIssueInput.Text.Trim();
             if (_repNotesInput is not null) _selectedJob.ServiceNotes = _repNotesInput.Text.Trim();
             if (_repActionsInput is not null) _selectedJob.ActionsTaken = _repActionsInput.Text.Trim();
-            // As with the customer combo, a cleared part combo keeps the stored part.
-            if (_repPartCombo?.SelectedItem is object part) _selectedJob.UsedParts = part.ToString()!;
+            // As with the customer combo, a cleared part combo keeps the stored part. A newly chosen
+            // part is taken from stock, and the part it replaces goes back.
+            if (_repPartCombo?.SelectedItem is object part && part.ToString() != _selectedJob.UsedParts)
+            {
+                if (_db.Parts.FirstOrDefault(p => p.Name == _selectedJob.UsedParts) is Part replaced) replaced.Qty++;
+                if (part is Part used) used.Qty--;
+                _selectedJob.UsedParts = part.ToString()!;
+            }
             // TryParse uses the current culture, so the decimal separator depends on the system
             // locale.
             double.TryParse(_repLaborInput?.Text, out double labor);
@@ -777,10 +780,12 @@ namespace SelroLia
             if (_selectedJob.Status == "Teslim Edildi" && oldStatus != "Teslim Edildi")
             {
                 _selectedJob.DeliveryDate = DateTime.Now.ToString("dd.MM.yyyy HH:mm");
-                _db.Cash.Add(new CashTransaction { JobId = _selectedJob.Id, Type = "Gelir (Tahsilat)", Method = _selectedJob.PaymentMethod, Amount = _selectedJob.TotalCost, Notes = $"{_selectedJob.ServiceNo} Fiş No Tahsilatı" });
+                // Only delivery income carries a JobId, so a job delivered before already has its
+                // entry and is not counted twice.
+                if (!_db.Cash.Any(t => t.JobId == _selectedJob.Id)) _db.Cash.Add(new CashTransaction { JobId = _selectedJob.Id, Type = "Gelir (Tahsilat)", Method = _selectedJob.PaymentMethod, Amount = _selectedJob.TotalCost, Notes = $"{_selectedJob.ServiceNo} Fiş No Tahsilatı" });
             }
 
-            SaveDatabase(); RefreshRepairsList(); RefreshCashView(); UpdateDashboardMetrics();
+            SaveDatabase(); RefreshRepairsList(); RefreshInventoryList(); RefreshCashView(); UpdateDashboardMetrics();
             MessageBox.Show("Servis/İş emri güncellendi.", "Başarılı");
         }
 
@@ -926,16 +931,16 @@ namespace SelroLia
             double.TryParse(_invSellInput?.Text, out double s);
             int.TryParse(_invQtyInput?.Text, out int q);
             int.TryParse(_invCriticalInput?.Text, out int cl);
-            // A TextBox that exists gives an empty string, not null, so the generated 8-character
-            // code is used only when the code box is null. Duplicate codes are accepted.
-            var p = new Part { Code = _invCodeInput?.Text.Trim() ?? Guid.NewGuid().ToString("N").Substring(0,8).ToUpper(), Name = _invNameInput.Text.Trim(), PartType = _invTypeCombo?.SelectedItem?.ToString() ?? "Diğer", BuyPrice = b, SellPrice = s, Qty = q, CriticalLimit = cl };
+            // A code box that is missing or left blank gets the generated 8-character code.
+            // Duplicate codes are accepted.
+            var p = new Part { Code = _invCodeInput?.Text.Trim() is { Length: > 0 } code ? code : Guid.NewGuid().ToString("N").Substring(0,8).ToUpper(), Name = _invNameInput.Text.Trim(), PartType = _invTypeCombo?.SelectedItem?.ToString() ?? "Diğer", BuyPrice = b, SellPrice = s, Qty = q, CriticalLimit = cl };
             _db.Parts.Add(p); SaveDatabase(); RefreshInventoryList(); RefreshRepairsList();
             MessageBox.Show("Yedek parça kaydı eklendi.", "Başarılı");
         }
 
         /// <summary>
-        /// Overwrites every field from the form. A field left blank or invalid stores 0, including
-        /// Qty.
+        /// Overwrites every field from the form. A number left blank or invalid stores 0, including
+        /// Qty, and a blank stock code keeps the old code.
         /// </summary>
         private void UpdateInventoryPart()
         {
@@ -945,7 +950,7 @@ namespace SelroLia
             double.TryParse(_invSellInput?.Text, out double s);
             int.TryParse(_invQtyInput?.Text, out int q);
             int.TryParse(_invCriticalInput?.Text, out int cl);
-            _selectedPart.Code = _invCodeInput?.Text.Trim() ?? _selectedPart.Code;
+            _selectedPart.Code = _invCodeInput?.Text.Trim() is { Length: > 0 } code ? code : _selectedPart.Code;
             _selectedPart.Name = _invNameInput.Text.Trim();
             _selectedPart.PartType = _invTypeCombo?.SelectedItem?.ToString() ?? "Diğer";
             _selectedPart.BuyPrice = b; _selectedPart.SellPrice = s; _selectedPart.Qty = q; _selectedPart.CriticalLimit = cl;
@@ -1029,9 +1034,8 @@ namespace SelroLia
         /// </summary>
         private void RefreshCashView()
         {
-            // Date is a dd.MM.yyyy string, so descending order here is by text, which sorts by day
-            // first.
-            if (_cashGrid is not null) { _cashGrid.ItemsSource = null; _cashGrid.ItemsSource = _db.Cash.OrderByDescending(c => c.Date).ToList(); }
+            // Date is a dd.MM.yyyy string, so it is read back as a date to order the entries.
+            if (_cashGrid is not null) { _cashGrid.ItemsSource = null; _cashGrid.ItemsSource = _db.Cash.OrderByDescending(c => ParseStoredDate(c.Date)).ToList(); }
             double income = _db.Cash.Where(c => c.Type == "Gelir (Tahsilat)").Sum(c => c.Amount);
             double expense = _db.Cash.Where(c => c.Type == "Gider (Parça/Masraf)").Sum(c => c.Amount);
             double net = income - expense;
@@ -1151,8 +1155,8 @@ namespace SelroLia
 
         /// <summary>
         /// Writes a one-page PDF by hand. Objects 1 to 3 are the catalog, page tree and A4 page
-        /// with two Helvetica fonts, and object 4 is the text stream. The xref offsets and the
-        /// startxref value are fixed numbers written as they are, whatever the content.
+        /// with two Helvetica fonts, and object 4 is the text stream. The xref offsets, the
+        /// startxref value and the stream Length are counted in bytes of the written encoding.
         /// </summary>
         private void ExportJobFormPdf()
         {
@@ -1163,9 +1167,14 @@ namespace SelroLia
                 try
                 {
                     var sb = new StringBuilder();
+                    // The byte position at which each object starts, for the xref table.
+                    var offsets = new List<int>();
                     sb.AppendLine("%PDF-1.4");
+                    offsets.Add(Encoding.Default.GetByteCount(sb.ToString()));
                     sb.AppendLine("1 0 obj"); sb.AppendLine("<< /Type /Catalog /Pages 2 0 R >>"); sb.AppendLine("endobj");
+                    offsets.Add(Encoding.Default.GetByteCount(sb.ToString()));
                     sb.AppendLine("2 0 obj"); sb.AppendLine("<< /Type /Pages /Kids [3 0 R] /Count 1 >>"); sb.AppendLine("endobj");
+                    offsets.Add(Encoding.Default.GetByteCount(sb.ToString()));
                     sb.AppendLine("3 0 obj"); sb.AppendLine("<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Resources << /Font << /F1 << /Type /Font /Subtype /Type1 /BaseFont /Helvetica-Bold >> /F2 << /Type /Font /Subtype /Type1 /BaseFont /Helvetica >> >> >> /Contents 4 0 R >>"); sb.AppendLine("endobj");
                     
                     var content = new StringBuilder();
@@ -1176,18 +1185,18 @@ namespace SelroLia
                     content.AppendLine("/F1 18 Tf"); content.AppendLine("50 800 Td");
                     content.AppendLine($"(SELROLIA SERVIS KABUL FORMU - {_selectedJob.ServiceNo}) Tj");
                     content.AppendLine("/F2 12 Tf"); content.AppendLine("0 -40 Td");
-                    content.AppendLine($"(MUSTERI ADI: {_selectedJob.CustomerName}) Tj");
+                    content.AppendLine($"(MUSTERI ADI: {EscapePdfText(_selectedJob.CustomerName)}) Tj");
                     content.AppendLine("0 -20 Td");
-                    content.AppendLine($"(CIHAZ TANIMI: {_selectedJob.Brand} {_selectedJob.Model}) Tj");
+                    content.AppendLine($"(CIHAZ TANIMI: {EscapePdfText(_selectedJob.Brand)} {EscapePdfText(_selectedJob.Model)}) Tj");
                     content.AppendLine("0 -20 Td");
-                    content.AppendLine($"(IMEI / SERI NO: {_selectedJob.SerialNo}) Tj");
+                    content.AppendLine($"(IMEI / SERI NO: {EscapePdfText(_selectedJob.SerialNo)}) Tj");
                     content.AppendLine("0 -20 Td");
                     content.AppendLine($"(KOZMETIK DURUM: {_selectedJob.CosmeticCondition}) Tj");
                     content.AppendLine("0 -20 Td");
-                    content.AppendLine($"(ARIZA TANIMI: {_selectedJob.IssueDescription}) Tj");
+                    content.AppendLine($"(ARIZA TANIMI: {EscapePdfText(_selectedJob.IssueDescription)}) Tj");
                     content.AppendLine("0 -30 Td");
                     content.AppendLine("/F1 12 Tf");
-                    content.AppendLine($"(YAPILAN ISLEMLER: {_selectedJob.ActionsTaken}) Tj");
+                    content.AppendLine($"(YAPILAN ISLEMLER: {EscapePdfText(_selectedJob.ActionsTaken)}) Tj");
                     content.AppendLine("/F2 12 Tf"); content.AppendLine("0 -20 Td");
                     content.AppendLine($"(SERVIS UCRETI: {_selectedJob.TotalCost} TL) Tj");
                     content.AppendLine("0 -20 Td");
@@ -1201,23 +1210,33 @@ namespace SelroLia
                     content.AppendLine("ET");
 
                     var ctStr = content.ToString();
-                    // Length is the number of characters in the stream text. It equals the byte
-                    // length only when the written encoding uses one byte per character.
-                    int len = ctStr.Length;
+                    // Length counts the bytes of the stream text, since job fields can hold
+                    // characters that take more than one byte in the written encoding.
+                    int len = Encoding.Default.GetByteCount(ctStr);
+                    offsets.Add(Encoding.Default.GetByteCount(sb.ToString()));
                     sb.AppendLine("4 0 obj"); sb.AppendLine($"<< /Length {len} >>"); sb.AppendLine("stream");
                     sb.Append(ctStr);
                     sb.AppendLine("endstream"); sb.AppendLine("endobj");
 
+                    int xref = Encoding.Default.GetByteCount(sb.ToString());
                     sb.AppendLine("xref"); sb.AppendLine("0 5"); sb.AppendLine("0000000000 65535 f");
-                    sb.AppendLine("0000000009 00000 n"); sb.AppendLine("0000000058 00000 n"); sb.AppendLine("0000000115 00000 n"); sb.AppendLine("0000000320 00000 n");
+                    foreach (var offset in offsets) sb.AppendLine($"{offset:D10} 00000 n");
                     sb.AppendLine("trailer"); sb.AppendLine("<< /Size 5 /Root 1 0 R >>"); sb.AppendLine("startxref");
-                    sb.AppendLine("450"); sb.AppendLine("%%EOF");
+                    sb.AppendLine(xref.ToString()); sb.AppendLine("%%EOF");
 
                     File.WriteAllText(dlg.FileName, sb.ToString(), Encoding.Default);
                     MessageBox.Show($"'{_selectedJob.ServiceNo}' fiş numaralı servis kabul formu PDF olarak başarıyla oluşturuldu!", "Servis Fişi Oluşturuldu", MessageBoxButton.OK, MessageBoxImage.Information);
                 }
                 catch (Exception ex) { MessageBox.Show("PDF oluşturma hatası: " + ex.Message, "Hata"); }
             }
+        }
+
+        /// <summary>
+        /// Puts a backslash before each backslash and parenthesis, as a PDF literal string needs.
+        /// </summary>
+        private static string EscapePdfText(string text)
+        {
+            return text.Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)");
         }
 
         /// <summary>
@@ -1273,6 +1292,15 @@ namespace SelroLia
         private static Brush ParseBrush(string hex)
         {
             try { return (Brush)new BrushConverter().ConvertFromString(hex)!; } catch { return new SolidColorBrush(Color.FromRgb(15, 118, 110)); }
+        }
+
+        /// <summary>
+        /// Reads a stored dd.MM.yyyy date, with or without its HH:mm time, in the current culture,
+        /// as it was written. Text in another form gives DateTime.MinValue and sorts as the oldest.
+        /// </summary>
+        private static DateTime ParseStoredDate(string text)
+        {
+            return DateTime.TryParseExact(text, new[] { "dd.MM.yyyy HH:mm", "dd.MM.yyyy" }, null, System.Globalization.DateTimeStyles.None, out var date) ? date : DateTime.MinValue;
         }
 
         /// <summary>
