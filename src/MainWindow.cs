@@ -186,8 +186,7 @@ namespace SelroLia
                 // Implicit styles for TextBox, ComboBox and ComboBoxItem are merged into the
                 // window resources, so they apply to every control the views create. If parsing
                 // fails, the default look is kept.
-                var resourceDict = (ResourceDictionary)XamlReader.Parse(xaml);
-                this.Resources.MergedDictionaries.Add(resourceDict);
+                Resources.MergedDictionaries.Add((ResourceDictionary)XamlReader.Parse(xaml));
             }
             catch { }
         }
