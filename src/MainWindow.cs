@@ -281,11 +281,9 @@ namespace SelroLia
                 Background = ParseBrush("#0F172A"), BorderBrush = ParseBrush("#1E293B"), Foreground = Brushes.White, GridLinesVisibility = DataGridGridLinesVisibility.Horizontal, RowHeight = 32 };
             _dashRecentGrid.Columns.Add(new DataGridTextColumn { Header = "Servis Fişi No", Binding = new System.Windows.Data.Binding("ServiceNo"), Width = 110 });
             _dashRecentGrid.Columns.Add(new DataGridTextColumn { Header = "Müşteri", Binding = new System.Windows.Data.Binding("CustomerName"), Width = 140 });
-            // The Brand binding with the format "{0} " shows only the brand. The header is renamed
-            // two lines below.
-            _dashRecentGrid.Columns.Add(new DataGridTextColumn { Header = "Marka / Model", Binding = new System.Windows.Data.Binding("Brand") { StringFormat = "{0} " }, Width = 150 });
+            // The Brand binding with the format "{0} " shows only the brand.
+            _dashRecentGrid.Columns.Add(new DataGridTextColumn { Header = "Cihaz Tanımı", Binding = new System.Windows.Data.Binding("Brand") { StringFormat = "{0} " }, ClipboardContentBinding = new System.Windows.Data.Binding("Brand"), Width = 150 });
             _dashRecentGrid.Columns.Add(new DataGridTextColumn { Header = "Servis Durumu", Binding = new System.Windows.Data.Binding("Status"), Width = 110 });
-            _dashRecentGrid.Columns[2].Header = "Cihaz Tanımı"; _dashRecentGrid.Columns[2].ClipboardContentBinding = new System.Windows.Data.Binding("Brand");
             recPanel.Children.Add(_dashRecentGrid);
 
             // Brand Stats
